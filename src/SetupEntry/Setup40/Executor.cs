@@ -115,8 +115,8 @@ namespace FenmeBex.Installer.Executor
 			
 			Log.Write(LogLevel.Information, StringConstants.LoadingAssembly, assemblyPath);
 			Evidence ev = new Evidence();
-			ev.AddHostEvidence(new Url(assemblyPath));
-			ev.AddHostEvidence(new Zone(System.Security.SecurityZone.MyComputer));
+			ev.AddHost(new Url(assemblyPath));
+			ev.AddHost(new Zone(System.Security.SecurityZone.MyComputer));
 			
 			Assembly asm = Assembly.LoadFrom(assemblyPath);
 			

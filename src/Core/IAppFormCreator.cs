@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace FenmeBex.Installer.Core
+{
+	public interface IAppFormCreator
+	{
+		Form CreateMainForm();
+	}
+}

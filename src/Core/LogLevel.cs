@@ -1,0 +1,10 @@
+namespace FenmeBex.Installer.Core
+{
+	public enum LogLevel
+	{
+		None,
+		Information,
+		Success,
+		Error
+	}
+}

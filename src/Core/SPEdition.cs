@@ -1,0 +1,8 @@
+namespace FenmeBex.Installer.Core
+{
+	public enum SPEdition
+	{
+		Foundation,
+		Server
+	}
+}
