@@ -51,9 +51,10 @@ namespace FenmeBex.Installer.Tests
 			Log.Initialize();
 			new Executor.Executor().Start();
 			Log.Shutdown();
+			string log = File.ReadAllText(LogPath);
 			Assert.Equal("FenmeBex.Installer.SP2013.dll", title);
-			Assert.Contains("Generation: SP2013. Edition: Server.", File.ReadAllText(LogPath));
-			Assert.Contains("Preparation Completed.", File.ReadAllText(LogPath));
+			Assert.Contains("Generation: SP2013. Edition: Server.", log);
+			Assert.Contains("Preparation Completed.", log);
 		}
 
 		[Fact]
