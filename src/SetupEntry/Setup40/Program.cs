@@ -26,8 +26,7 @@ namespace FenmeBex.Installer.Executor
 			Log.Initialize();
 			Log.Write(LogLevel.None, "================ Session Started ================");
 
-			Executor d = new Executor();
-			d.Start();
+			new Executor().Start();
 		}
 
 		static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
