@@ -138,7 +138,7 @@ namespace FenmeBex.Installer.Executor
 					if (mainForm != null)
 					{
 						Log.Write(LogLevel.Information, StringConstants.MainFormCreated);
-						Log.Write(LogLevel.Information, string.Format("Current UI Culture: {0}, Current Culture: {1}", Thread.CurrentThread.CurrentUICulture.Name, Thread.CurrentThread.CurrentCulture.Name));
+						Log.Write(LogLevel.Information, "Current UI Culture: {0}, Current Culture: {1}", Thread.CurrentThread.CurrentUICulture.Name, Thread.CurrentThread.CurrentCulture.Name);
 						return mainForm;
 					}
 				}
